@@ -1,0 +1,20 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a channel of contract T to the application server at host valueA, port valueB. The
+    /// binding gives the session that the contract requires; there are no Windows accounts, so
+    /// security is off.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmUnempWCF"));
+            Channel = factory.CreateChannel();
+        }
+    }
+}

@@ -141,7 +141,7 @@ namespace AppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             LoggedIn();
-            return ProviderName + ":" + string.Join(",", Data);
+            return ProviderName + ":" + Data.Length + ":" + string.Join(",", Data);
         }
 
         public object AS_GetProviderNames()

@@ -59,6 +59,7 @@ namespace KNmUnempBD
         {
             g_valueA = valueA; g_valueB = valueB;
             ServiceWrapper<ServiceReference.IKNmUnempWCF> c = new ServiceWrapper<ServiceReference.IKNmUnempWCF>(valueA, valueB);
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = c.Channel;
         }
 
@@ -85,18 +86,17 @@ namespace KNmUnempBD
             catch (System.ServiceModel.CommunicationException)
             {
                 // Reconnects and retries once. The retry sits outside the try, so a second failure
-                // reaches the caller unwrapped instead of as a COMException.
+                // reaches the caller unwrapped instead of as a COMException. A timeout
+                // reconnects but is not retried, as the server may already have applied the delta.
                 InicializaServer();
                 var r = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (r == null) return DBNull.Value;
                 return r;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
                 InicializaServer();
-                var r = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (r == null) return DBNull.Value;
-                return r;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -542,8 +542,9 @@ namespace KNmUnempBD
             catch (System.ServiceModel.CommunicationException)
             {
                 // Like AS_ApplyUpdates, it reconnects on a lost connection or a timeout and
-                // retries once. The input is cast again because the variables in the try are out
-                // of scope here.
+                // retries once after a lost connection only, as the server may already have run a
+                // timed-out statement. The input is cast again because the variables in the try
+                // are out of scope here.
                 InicializaServer();
                 {
                     object[] oDataIN = (object[])pDataIN;
@@ -553,16 +554,10 @@ namespace KNmUnempBD
                     return iResult;
                 }
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
                 InicializaServer();
-                {
-                    object[] oDataIN = (object[])pDataIN;
-                    object[] oDatOut;
-                    int iResult = com.EjecutarSQL(oDataIN, out oDatOut, out pStError);
-                    pDataOUT = oDatOut;
-                    return iResult;
-                }
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

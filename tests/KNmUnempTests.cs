@@ -177,10 +177,8 @@ namespace KNmUnempBD.Tests
             Midas.IAppServer server = unemp;
             object owner = null, parameters = "";
             int errors, records;
-            LoseConnection("ana");
-            Assert.Equal(0, unemp.EjecutarSQL(new object[] { "select 1" }, out data, out error));
-            Restart();
-            Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("Cargos", new byte[] { 9 }, 0, out errors, ref owner));
+            Connect("ana");
+            server.AS_ApplyUpdates("Cargos", new byte[] { 9 }, 0, out errors, ref owner);
             Restart();
             Assert.Equal(new byte[] { 9 }, server.AS_GetRecords("Cargos", -1, out records, 0, "", ref parameters, ref owner));
         }
@@ -191,8 +189,13 @@ namespace KNmUnempBD.Tests
             Midas.IAppServer server = unemp;
             string message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
             object owner = null, parameters = null;
+            int errors;
             LoseConnection("ana");
             Assert.Equal("System.TimeoutException" + message, Assert.Throws<COMException>(() => unemp.Generic(new object[] { "Nomina" }, out data)).Message);
+            LoseConnection("ana");
+            Assert.Equal("System.TimeoutException  " + message, Assert.Throws<COMException>(() => unemp.EjecutarSQL(new object[] { "select 1" }, out data, out error)).Message);
+            LoseConnection("ana");
+            Assert.Equal("System.TimeoutException" + message, Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Cargos", new byte[] { 9 }, 0, out errors, ref owner)).Message);
             LoseConnection("ana");
             Assert.Equal("System.TimeoutException  " + message, Assert.Throws<COMException>(() => unemp.BuscarFechaServidor()).Message);
             LoseConnection("ana");

@@ -34,7 +34,7 @@ namespace KNmUnempBD
     {
         ServiceReference.IKNmUnempWCF com;
         private object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_host, g_port;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KNmUnemp()
         {
@@ -48,7 +48,7 @@ namespace KNmUnempBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Only a return of 1 aborts here. A transport failure inside ProgramLogin returns 0,
             // so the retry that follows still runs on the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -57,7 +57,7 @@ namespace KNmUnempBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA; g_valueB = valueB;
+            g_host = valueA; g_port = valueB;
             ServiceWrapper<ServiceReference.IKNmUnempWCF> c = new ServiceWrapper<ServiceReference.IKNmUnempWCF>(valueA, valueB);
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = c.Channel;

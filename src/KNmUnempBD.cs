@@ -311,7 +311,7 @@ namespace KNmUnempBD
                 // The service's return code passes through unchanged; InicializaServer treats 1 as
                 // a failed login.
                 int Return = com.ProgramLogin(dataIN, out data_out, out p_txtError);
-                p_data_out = (object)data_out;
+                p_data_out = data_out;
                 return Return;
             }
             catch (System.ServiceModel.FaultException e)
@@ -479,8 +479,7 @@ namespace KNmUnempBD
             try
             {
                 object[] paData = (object[])pDataIN;
-                int iResult = com.GenerarRMT(paData);
-                return iResult;
+                return com.GenerarRMT(paData);
             }
             catch (System.ServiceModel.FaultException e)
             {
